@@ -1,0 +1,7 @@
+namespace EvreTix.Common
+{
+    public enum FsoMethod
+    {
+        File
+    }
+}

@@ -1,0 +1,17 @@
+namespace EvreTix.Components
+{
+    /// <summary>
+    /// 站点设置（Config/Site.config）
+    /// </summary>
+    public class SiteOption
+    {
+        public string Videourl { get; set; }
+        /// <summary>上传图片的最大大小（KB）</summary>
+        public int UploadPicMaxSize { get; set; }
+        /// <summary>允许上传的图片类型，如 jpg|gif|png</summary>
+        public string UploadPicExts { get; set; }
+        public bool EnableUploadFiles { get; set; }
+        /// <summary>站点根下的上传目录</summary>
+        public string UploadDir { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace EvreTix.Components
+{
+    public static class WaterModuleConfig
+    {
+        public static WaterConfig WaterConfig
+        {
+            get { return SiteConfig.Load<WaterConfig>("Water.config"); }
+        }
+    }
+}

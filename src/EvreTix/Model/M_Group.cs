@@ -1,0 +1,7 @@
+namespace EvreTix.Model
+{
+    public class M_Group
+    {
+        public string GroupName { get; set; } = "";
+    }
+}

@@ -1,0 +1,17 @@
+CREATE TABLE ZL_User (UserID INTEGER PRIMARY KEY, UserName TEXT, UserPwd TEXT, salt TEXT, Status INT DEFAULT 0, GroupID INT DEFAULT 0, UserExp INT DEFAULT 0, UserPoint INT DEFAULT 0, DummyPurse REAL DEFAULT 0);
+CREATE TABLE ZL_UserBase (UserID INT, UserFace TEXT, UserSex TEXT, Province TEXT);
+CREATE TABLE ZL_Group (GroupID INTEGER PRIMARY KEY, GroupName TEXT);
+CREATE TABLE ZL_Manager (AdminName TEXT, AdminPassword TEXT);
+CREATE TABLE ZL_GroupBuy (ShopID INT, number INT, price REAL);
+CREATE TABLE ZL_Survey (SurveyID INTEGER PRIMARY KEY, SurveyName TEXT, Description TEXT);
+CREATE TABLE ZL_Question (QuestionID INTEGER PRIMARY KEY, SurveyID INT, QuestionTitle TEXT, QuestionContent TEXT);
+CREATE TABLE ZL_Answer (QuestionID INT, AnswerContent TEXT);
+CREATE TABLE ZL_Node (NodeID INTEGER PRIMARY KEY, NodeDir TEXT);
+CREATE TABLE ZL_VideoUser (ID INTEGER PRIMARY KEY, UserID INT, UserGrade INT, UserNum TEXT, UserFall INT, Status INT, Score INT, GradeEndTime TEXT, Experience INT, LoginKey TEXT);
+CREATE TABLE ZL_VideoMessage (id INTEGER PRIMARY KEY, SendUserID INT, VideoRoomId INT, SendDatetime DATETIME, MsgGrade INT, IsPrivate BIT, AdmitUserId TEXT, Content TEXT);
+CREATE TABLE ZL_VideoUserFriend (UserId INT, FriendId INT, UserGroupId INT, AddTime DATETIME);
+CREATE TABLE ZL_VideoHall (id INTEGER PRIMARY KEY, Name TEXT, HallNumber TEXT, IsUserAdmin INT);
+CREATE TABLE ZL_VideoRoom (id INTEGER PRIMARY KEY, RoomName TEXT, RoomNum TEXT, IsUserAdmin INT, MaxPerson INT, MaxFootfall INT, Score INT, VideoServer TEXT, VideoHallID INT, Remark TEXT, OrderNum INT, RoomFace TEXT, IsSuo INT);
+CREATE TABLE ZL_VRoom (ID INTEGER PRIMARY KEY, UserID INT, Rid INT, IsOut INT DEFAULT 0, Spack INT DEFAULT 0, ActionTiem DATETIME);
+CREATE TABLE ZL_VideoHouse (ID INTEGER PRIMARY KEY, ComapnyID INT);
+CREATE TABLE ZL_RoomInfo (RoomID INT, UserId INT, MarkNum INT, IsUpMark INT);

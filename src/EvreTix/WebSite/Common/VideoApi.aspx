@@ -1,0 +1,1 @@
+<%@ Page Inherits="Common_VideoApi" %>
