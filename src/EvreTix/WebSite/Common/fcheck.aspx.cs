@@ -345,7 +345,6 @@ public partial class Common_fcheck : System.Web.UI.Page
                         StringBuilder Sbb = new StringBuilder();
                         int Rid = DataConverter.CLng(Request.QueryString["rid"]);
                         int LoginuserId = buser.GetLogin().UserID;
-                        DataTable dtrr = rll.Select_Where("Rid=" + Rid + " and IsOut=0", "*", "ID desc");
                         DataTable dtss = rll.Select_Where("Rid=" + Rid + " and UserID=" + LoginuserId + "", "*", "");
                         if (dtss != null)
                         {
@@ -367,6 +366,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                             Response.End();
                         }
                         rll.Delete_Where("datediff(s,ActionTiem,getdate())>120 or IsOut=1");//清除无用用户信息
+                        DataTable dtrr = rll.Select_Where("Rid=" + Rid + " and IsOut=0", "*", "ID desc");
                         if (dtss != null)
                         {
                             if (dtss.Rows.Count > 0)
