@@ -504,9 +504,9 @@ public partial class Common_fcheck : System.Web.UI.Page
                                 Sb.Append("<FriendSex>" + muin.UserSex + "</FriendSex>");
                                 Sb.Append("<FriendProvince>" + muin.Province + "</FriendProvince>");
                                 Sb.Append("</FriendList>");
-                                Response.Write(Sb.ToString());
                             }
                             Sb.Append("</XmlContent>");
+                            Response.Write(Sb.ToString());
                             #endregion
                         }
                         else
@@ -541,6 +541,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                                 Sb.Append("</FriendList>");
                             }
                             Sb.Append("</XmlContent>");
+                            Response.Write(Sb.ToString());
                             #endregion
                         }
 
@@ -569,6 +570,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                                 Sb.Append("</FriendList>");
                             }
                             Sb.Append("</XmlContent>");
+                            Response.Write(Sb.ToString());
                             #endregion
                         }
 
@@ -581,7 +583,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                         DataTable dtID = bus.GetFriendID();
                         for (int i = 0; i < dtID.Rows.Count; i++)
                         {
-                            mvuf.FriendId = DataConverter.CLng(dtID.Rows[i]);
+                            mvuf.FriendId = DataConverter.CLng(dtID.Rows[i]["UserID"]);
                         }   
                         string userResult = Request.QueryString["username"];
                         int userList =  buser.GetUserByName(userResult).UserID;
