@@ -179,7 +179,7 @@ namespace EvreTix.WebSite.Commons
                 builder.Append("<script language=\"javascript\" type=\"text/javascript\">");
                 builder.Append("   parent.DealwithUploadErrMessage(\"" + manage + "\");");
                 builder.Append("</script>");
-                Page.ClientScript.RegisterStartupScript(this.GetType(), "UpdateParent", builder.ToString());
+                Page.ClientScript.RegisterStartupScript(this.GetType(), "ShowErr", builder.ToString());
             }
         }
 

@@ -172,7 +172,7 @@ namespace EvreTix.WebSite.Commons
                 builder.Append("<script language=\"javascript\" type=\"text/javascript\">");
                 builder.Append("  DealwithUploadErrMessage(\"" + manage + "\");");
                 builder.Append("</script>");
-                Page.ClientScript.RegisterStartupScript(this.GetType(), "UpdateParent", builder.ToString());
+                Page.ClientScript.RegisterStartupScript(this.GetType(), "ShowErr", builder.ToString());
             }
         }
     }
