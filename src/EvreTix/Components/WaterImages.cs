@@ -16,7 +16,7 @@ namespace EvreTix.Components
         {
             using (Image mark = Image.FromStream(new MemoryStream(File.ReadAllBytes(logo))))
             {
-                Draw(src, dest, mark.Size, (g, p) => g.DrawImage(mark, p.X, p.Y, mark.Width, mark.Height));
+                Draw(src, dest, WaterModuleConfig.WaterConfig.lopostion, mark.Size, (g, p) => g.DrawImage(mark, p.X, p.Y, mark.Width, mark.Height));
             }
         }
 
@@ -31,16 +31,16 @@ namespace EvreTix.Components
             using (Graphics g0 = Graphics.FromImage(measure))
             {
                 Size size = g0.MeasureString(config.WaterWord, font).ToSize();
-                Draw(src, dest, size, (g, p) => g.DrawString(config.WaterWord, font, Brushes.Gray, p));
+                Draw(src, dest, config.lopostion, size, (g, p) => g.DrawString(config.WaterWord, font, Brushes.Gray, p));
             }
         }
 
-        private void Draw(string src, string dest, Size mark, System.Action<Graphics, Point> draw)
+        private void Draw(string src, string dest, string lopostion, Size mark, System.Action<Graphics, Point> draw)
         {
             using (Image image = Image.FromStream(new MemoryStream(File.ReadAllBytes(src))))
             using (Bitmap bitmap = new Bitmap(image))
             {
-                int position = DataConverter.CLng(WaterModuleConfig.WaterConfig.lopostion);
+                int position = DataConverter.CLng(lopostion);
                 if (position < 1 || position > 9)
                 {
                     position = 9;
