@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net.Http;
 using Xunit;
 
@@ -42,6 +43,7 @@ namespace EvreTix.Tests
             string first = site.Sql("SELECT MAX(id) FROM ZL_VideoMessage").ToString();
             Send(client, "ann7", ann, "later", "0", "");
             Send(client, "ann7", ann, "secret", "1", "bob7");
+            Send(client, "ann7", ann, "1 %3C 2 %26 3", "0", "");
 
             string toBob = Poll(client, "bob7", bob, first);
             Assert.StartsWith("<XmlContent><VideoMessageList><id>", toBob);
@@ -49,6 +51,7 @@ namespace EvreTix.Tests
             Assert.Contains("<IsPrivate>False</IsPrivate><AdmitUserName>0</AdmitUserName><Content>later</Content>", toBob);
             Assert.Contains("<IsPrivate>True</IsPrivate><AdmitUserName>bob7</AdmitUserName><Content>secret</Content>", toBob);
             Assert.DoesNotContain("first", toBob);
+            Assert.Equal("1 < 2 & 3", System.Xml.Linq.XElement.Parse(toBob).Elements().Last().Element("Content").Value);
             string toCid = Poll(client, "cid7", cid, first);
             Assert.Contains("<Content>later</Content>", toCid);
             Assert.DoesNotContain("secret", toCid);

@@ -50,6 +50,7 @@ namespace EvreTix.Tests
             Assert.Equal(1L, site.Sql("SELECT COUNT(*) FROM ZL_VRoom WHERE Rid=50"));
 
             Assert.Equal("***fail***", site.Fcheck(client, "menu=Acceptuser&rid=50"));
+            Assert.Equal("fail", site.Fcheck(site.Client(), "menu=Senduser&username=eve&rid=50"));
             Assert.Equal("success", site.Fcheck(client, "menu=Senduser&username=eve&rid=50"));
             Assert.Equal("gus", site.Fcheck(client, "menu=Acceptuser&rid=50"));
             Assert.Equal("***fail***", site.Fcheck(client, "menu=Acceptuser&rid=50"));
@@ -60,6 +61,7 @@ namespace EvreTix.Tests
             Assert.Equal("fail", site.Fcheck(client, "menu=exit&rid=51"));
             Assert.Equal("success", site.Fcheck(client, "menu=exit&rid=50"));
             Assert.Equal(1L, site.Sql("SELECT COUNT(*) FROM ZL_VRoom WHERE UserID=50 AND IsOut=1"));
+            Assert.Equal("fail", site.Fcheck(site.Client(), "menu=Delonlineuser&username=eve&rid=50"));
             Assert.Equal("success", site.Fcheck(client, "menu=Delonlineuser&username=eve&rid=50"));
             Assert.Equal("fail", site.Fcheck(client, "menu=Delonlineuser&username=fay&rid=50"));
             Assert.Equal("isout", site.Fcheck(client, "menu=Getonlineuser&rid=50"));

@@ -24,6 +24,11 @@ namespace EvreTix.Tests
             site.AddUser(12, "bob", "pw12");
             var client = site.Client();
             Assert.Equal("key_error", site.Get(client, "Common/fcheck.aspx?apiKey=WRONG&menu=login&username=ann&password=pw10&starts=0"));
+            string config = site.Root + "/Config/Site.config", option = System.IO.File.ReadAllText(config);
+            System.IO.File.WriteAllText(config, option.Replace("YOUR_API_KEY", "OTHER_KEY"));
+            Assert.Equal("key_error", site.Fcheck(client, "menu=islogin"));
+            Assert.Equal("fail", site.Get(client, "Common/fcheck.aspx?apiKey=OTHER_KEY&menu=islogin"));
+            System.IO.File.WriteAllText(config, option);
             Assert.Equal("fail_0||0", site.Login(client, "nobody", "pw10"));
             Assert.Equal("fail_0||0", site.Login(client, "ann", "wrong"));
             Assert.Equal("fail_1|0|", site.Login(client, "locked", "pw11"));
@@ -35,6 +40,7 @@ namespace EvreTix.Tests
             Assert.Equal("success||ann||" + new Common_fcheck().MD5Encrypt("10|ann|pw10", key), answer);
             Assert.Equal("success", site.Fcheck(client, "menu=islogin"));
             Assert.Equal(answer, site.Login(site.Client(), "ann", "pw10"));
+            Assert.Equal(answer, site.Get(site.Client(), "Common/fcheck.aspx?apiKey=YOUR_API_KEY&menu=login&username=ann&password=pw10"));
             Assert.Equal(1L, site.Sql("SELECT COUNT(*) FROM ZL_VideoUser WHERE UserID=10"));
 
             site.Login(client, "bob", "pw12");

@@ -6,6 +6,8 @@ namespace EvreTix.Components
     public class SiteOption
     {
         public string Videourl { get; set; }
+        /// <summary>视频客户端调用 fcheck 的 apiKey</summary>
+        public string ApiKey { get; set; }
         /// <summary>上传图片的最大大小（KB）</summary>
         public int UploadPicMaxSize { get; set; }
         /// <summary>允许上传的图片类型，如 jpg|gif|png</summary>

@@ -30,7 +30,7 @@ public partial class Common_fcheck : System.Web.UI.Page
         if (Request.QueryString["apiKey"] != null)
         {
             string key = Request.QueryString["apiKey"];
-            string ykey = "YOUR_API_KEY";
+            string ykey = SiteConfig.SiteOption.ApiKey;
             if (key == ykey)
             {
                 bool islogin = buser.CheckLogin();
@@ -49,7 +49,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                         #region
                         string username = Request["username"].ToString().Trim();
                         string password = Request["password"].ToString().Trim();
-                        string starts = Request["starts"].ToString().Trim();
+                        string starts = (Request["starts"] ?? "").Trim();
                         M_UserInfo ModelU = new M_UserInfo();
                         if (buser.GetUserIDByUserName(username).UserID <= 0)
                         {
@@ -84,7 +84,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                                         modelV.UserGrade = 0;
                                         string Num = "";
                                         string NumBack = bvu.GetBackUserNum();
-                                        if (NumBack != null && DataConverter.CLng(NumBack) < 10000)
+                                        if (NumBack == null || DataConverter.CLng(NumBack) < 10000)
                                         {
                                             Num = "10000";
                                         }
@@ -243,7 +243,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                             {
                                 Sb.Append("<HaoYou>");
                                 Sb.Append("<UserID>" + dt.Rows[i]["UserID"] + "</UserID>");
-                                Sb.Append("<UserName>" + dt.Rows[i]["UserID"] + "</UserName>");
+                                Sb.Append("<UserName>" + buser.GetUserByUserID(DataConverter.CLng(dt.Rows[i]["UserID"])).UserName + "</UserName>");
                                 Sb.Append("</HaoYou>");
                             }
                             Sb.Append("</XmlContent>");
@@ -266,7 +266,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
                                 Sb.Append("<MSR>");
-                                string msrUserName = buser.GetUserByUserID(UserID).UserName;
+                                string msrUserName = buser.GetUserByUserID(DataConverter.CLng(dt.Rows[i]["UserID"])).UserName;
                                 Sb.Append("<UserID>" + dt.Rows[i]["UserID"] + "</UserID>");
                                 Sb.Append("<UserName>" + msrUserName + "</UserName>");
                                 Sb.Append("</MSR>");
@@ -433,7 +433,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                                 Sbm.Append("<MsgGrade>" + msg[i].MsgGrade + "</MsgGrade>");
                                 Sbm.Append("<IsPrivate>" + msg[i].IsPrivate + "</IsPrivate>");
                                 Sbm.Append("<AdmitUserName>" + (msg[i].AdmitUserId.Trim() == "0" ? "0" : buser.GetUserByUserID(DataConverter.CLng(msg[i].AdmitUserId.Trim())).UserName) + "</AdmitUserName>");
-                                Sbm.Append("<Content>" + msg[i].Content + "</Content>");
+                                Sbm.Append("<Content>" + HttpUtility.HtmlEncode(msg[i].Content) + "</Content>");
                                 Sbm.Append("</VideoMessageList>");
                             }
                             Sbm.Append("</XmlContent>");
@@ -497,12 +497,13 @@ public partial class Common_fcheck : System.Web.UI.Page
                             Sb.Append("<XmlContent>");
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
+                                int friendId = DataConverter.CLng(dt.Rows[i]["UserId"]);
                                 Sb.Append("<FriendList>");
-                                Sb.Append("<FriendID>" + blu.UserID + "</FriendID>");
-                                Sb.Append("<FriendName>" + blu.UserName + "</FriendName>");
-                                Sb.Append("<FriendStatus>" + mvu.Status + "</FriendStatus>");
-                                Sb.Append("<FriendSex>" + muin.UserSex + "</FriendSex>");
-                                Sb.Append("<FriendProvince>" + muin.Province + "</FriendProvince>");
+                                Sb.Append("<FriendID>" + friendId + "</FriendID>");
+                                Sb.Append("<FriendName>" + buser.GetUserByUserID(friendId).UserName + "</FriendName>");
+                                Sb.Append("<FriendStatus>" + vu.GetSelectByUserId(friendId).Status + "</FriendStatus>");
+                                Sb.Append("<FriendSex>" + buser.GetUserBaseByuserid(friendId).UserSex + "</FriendSex>");
+                                Sb.Append("<FriendProvince>" + buser.GetUserBaseByuserid(friendId).Province + "</FriendProvince>");
                                 Sb.Append("</FriendList>");
                             }
                             Sb.Append("</XmlContent>");
@@ -532,12 +533,13 @@ public partial class Common_fcheck : System.Web.UI.Page
                             Sb.Append("<XmlContent>");
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
+                                int friendId = DataConverter.CLng(dt.Rows[i]["UserId"]);
                                 Sb.Append("<FriendList>");
-                                Sb.Append("<FriendID>" + ctu.UserID + "</FriendID>");
-                                Sb.Append("<FriendName>" + ctu.UserName + "</FriendName>");
-                                Sb.Append("<FriendStatus>" + sg.Status + "</FriendStatus>");
-                                Sb.Append("<FriendSex>" + mm.UserSex + "</FriendSex>");
-                                Sb.Append("<FriendProvince>" + mm.Province + "</FriendProvince>");
+                                Sb.Append("<FriendID>" + friendId + "</FriendID>");
+                                Sb.Append("<FriendName>" + buser.GetUserByUserID(friendId).UserName + "</FriendName>");
+                                Sb.Append("<FriendStatus>" + vu.GetSelectByUserId(friendId).Status + "</FriendStatus>");
+                                Sb.Append("<FriendSex>" + buser.GetUserBaseByuserid(friendId).UserSex + "</FriendSex>");
+                                Sb.Append("<FriendProvince>" + buser.GetUserBaseByuserid(friendId).Province + "</FriendProvince>");
                                 Sb.Append("</FriendList>");
                             }
                             Sb.Append("</XmlContent>");
@@ -555,18 +557,19 @@ public partial class Common_fcheck : System.Web.UI.Page
                             M_UserInfo ctu = buser.GetLogin();
                             int ids = buser.GetLogin().UserID;
                             string userId = ids.ToString();
-                            DataTable dt = buser.GetFriendByUserName(userId);
+                            DataTable dt = bvuf.SelectFriend(ids);
                             M_Uinfo mm = buser.GetFriend();
                             M_VideoUser sg = bvu.GetVideoFriend();
                             Sb.Append("<XmlContent>");
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
+                                int friendId = DataConverter.CLng(dt.Rows[i]["UserId"]);
                                 Sb.Append("<FriendList>");
-                                Sb.Append("<FriendID>" + ctu.UserID + "</FriendID>");
-                                Sb.Append("<FriendName>" + ctu.UserName + "</FriendName>");
-                                Sb.Append("<FriendStatus>" + sg.Status + "</FriendStatus>");
-                                Sb.Append("<FriendSex>" + mm.UserSex + "</FriendSex>");
-                                Sb.Append("<FriendProvince>" + mm.Province + "</FriendProvince>");
+                                Sb.Append("<FriendID>" + friendId + "</FriendID>");
+                                Sb.Append("<FriendName>" + buser.GetUserByUserID(friendId).UserName + "</FriendName>");
+                                Sb.Append("<FriendStatus>" + bvu.GetSelectByUserId(friendId).Status + "</FriendStatus>");
+                                Sb.Append("<FriendSex>" + buser.GetUserBaseByuserid(friendId).UserSex + "</FriendSex>");
+                                Sb.Append("<FriendProvince>" + buser.GetUserBaseByuserid(friendId).Province + "</FriendProvince>");
                                 Sb.Append("</FriendList>");
                             }
                             Sb.Append("</XmlContent>");
@@ -598,7 +601,8 @@ public partial class Common_fcheck : System.Web.UI.Page
                         int Setuser = buser.GetUserByName(SetUser).UserID;
                         int RiD = DataConverter.CLng(Request.QueryString["rid"]);
                         DataTable dtdelaa = rll.Select_Where("UserID=" + Setuser + " and RID=" + RiD + "", "*", "");
-                        if (dtdelaa.Rows.Count > 0)
+                        int delLoginId = buser.GetLogin().UserID;
+                        if (dtdelaa.Rows.Count > 0 && delLoginId > 0 && (delLoginId == Setuser || delLoginId == hll.GetSelect(RiD).ComapnyID))
                         {
                             string aa = dtdelaa.Rows[0]["ID"].ToString();
                             M_VRoom Model = rll.GetSelect(DataConverter.CLng(aa));
@@ -617,7 +621,8 @@ public partial class Common_fcheck : System.Web.UI.Page
                         int Spekuser = buser.GetUserByName(Spekuser1).UserID;
                         int RiD1 = DataConverter.CLng(Request.QueryString["rid"]);
                         DataTable dtdelaa1 = rll.Select_Where("UserID=" + Spekuser + " and RID=" + RiD1 + "", "*", "");
-                        if (dtdelaa1.Rows.Count > 0)
+                        int sendLoginId = buser.GetLogin().UserID;
+                        if (dtdelaa1.Rows.Count > 0 && sendLoginId > 0 && (sendLoginId == Spekuser || sendLoginId == hll.GetSelect(RiD1).ComapnyID))
                         {
                             string aa = dtdelaa1.Rows[0]["ID"].ToString();
                             M_VRoom Model = rll.GetSelect(DataConverter.CLng(aa));
@@ -816,7 +821,7 @@ public partial class Common_fcheck : System.Web.UI.Page
         string[] ss = str.Split('|');
         if (ss.Length < 3)
         {
-            return null;
+            return new M_UserInfo();
         }
         string passworddz = StringHelper.MD5(ss[2]);
         if (UserModel.salt != null)
