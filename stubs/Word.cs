@@ -50,6 +50,10 @@ namespace Microsoft.Office.Interop.Word
             File.WriteAllText((string)FileName, html.Append("</body></html>").ToString());
         }
 
+        public void Close()
+        {
+        }
+
         private string[] Paragraphs()
         {
             if (!fileName.ToLower().EndsWith(".docx"))

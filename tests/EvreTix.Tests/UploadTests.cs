@@ -96,8 +96,8 @@ namespace EvreTix.Tests
             HttpClient client = UserClient(90);
             Assert.Contains("DealwithUploadErrMessage(\"请指定一个上传文件\")", UserUpload(client));
             Assert.Contains("DealwithUploadErrMessage(\"上传的文件类型不允许！\")", UserUpload(client, File("FupFile", "x.exe", new byte[] { 1 })));
-            string answer = UserUpload(client, File("FupFile", "a.png", Picture(ImageFormat.Png)));
-            Match saved = Regex.Match(answer, "DealwithUploadPic\\(\"(UploadFiles/UserUpload/png/" + DateTime.Now.Year + "/" + DateTime.Now.Month + "/\\w+\\.png)\",\"f\"\\);");
+            string answer = site.PostBack(client, "Commons/UserUpload.aspx?FieldName=f%22", "BtnUpload", File("FupFile", "a.png", Picture(ImageFormat.Png)));
+            Match saved = Regex.Match(answer, "DealwithUploadPic\\(\"(UploadFiles/UserUpload/png/" + DateTime.Now.Year + "/" + DateTime.Now.Month + "/\\w+\\.png)\",\"f\\\\\"\"\\);");
             Assert.True(saved.Success, answer);
             Assert.Contains("DealwithUploadErrMessage(\"文件上传成功\")", answer);
             Assert.Equal(Picture(ImageFormat.Png), System.IO.File.ReadAllBytes(Path.Combine(site.Root, saved.Groups[1].Value)));
@@ -134,8 +134,9 @@ namespace EvreTix.Tests
             Water(true, "1");
             try
             {
-                string answer = site.PostBack(client, "Commons/DocUpload.aspx?NodeId=92&FieldName=f", "BtnUpload", File("FupFile", "a.jpg", Picture(ImageFormat.Jpeg)));
-                Match saved = Regex.Match(answer, "parent.insertAtCaret\\('f\\|\\|\\|\\|\\|\\|(news/jpg/" + DateTime.Now.Year + "/" + DateTime.Now.Month + "/\\w+\\.jpg)'\\);");
+                Assert.Contains("DealwithUploadErrMessage(\"上传的文件类型不允许！\")", site.PostBack(client, "Commons/DocUpload.aspx?NodeId=92&FieldName=f", "BtnUpload", File("FupFile", "x.exe", new byte[] { 1 })));
+                string answer = site.PostBack(client, "Commons/DocUpload.aspx?NodeId=92&FieldName=f'", "BtnUpload", File("FupFile", "a.jpg", Picture(ImageFormat.Jpeg)));
+                Match saved = Regex.Match(answer, "parent.insertAtCaret\\('f\\\\u0027\\|\\|\\|\\|\\|\\|(news/jpg/" + DateTime.Now.Year + "/" + DateTime.Now.Month + "/\\w+\\.jpg)'\\);");
                 Assert.True(saved.Success, answer);
                 Assert.True(Marked("UploadFiles/" + saved.Groups[1].Value) > 20);
             }

@@ -50,6 +50,17 @@ namespace EvreTix.WebSite.Commons
                     return;
                 }
                 string text1 = Path.GetExtension(this.FupFile.FileName).ToLower();
+                m_FileExtArr = SiteConfig.SiteOption.UploadFileExts;
+                if (string.IsNullOrEmpty(m_FileExtArr))
+                {
+                    ReturnManage("上传文件类型没有设定，不允许上传");
+                    return;
+                }
+                if (string.IsNullOrEmpty(text1) || !CheckFilePostfix(text1.Replace(".", "")))
+                {
+                    ReturnManage("上传的文件类型不允许！");
+                    return;
+                }
                 string text2 = DataSecurity.MakeFileRndName();
                 string path = Request.PhysicalApplicationPath + ((String.Concat(new string[] { VirtualPathUtility.AppendTrailingSlash(SiteConfig.SiteOption.UploadDir) }) + FileSavePath()).Replace("/", @"\"));
                 string text2s = FileSystemObject.CreateFileFolder(path, HttpContext.Current) + text2 + text1;
@@ -101,22 +112,29 @@ namespace EvreTix.WebSite.Commons
                 // 设定为WORD Document
                 Microsoft.Office.Interop.Word.Documents docs = wordApp.Documents;
                 Type docsType = docs.GetType();
+                try
+                {
+                    object objFileName = (object)text2s;
+                    Microsoft.Office.Interop.Word.Document doc = (Microsoft.Office.Interop.Word.Document)docsType.InvokeMember("Open", System.Reflection.BindingFlags.InvokeMethod, null, docs, new object[] { objFileName, true, true });
+                    Type docType = doc.GetType();
+                    // 另存为html文件
 
-                object objFileName = (object)text2s;
-                Microsoft.Office.Interop.Word.Document doc = (Microsoft.Office.Interop.Word.Document)docsType.InvokeMember("Open", System.Reflection.BindingFlags.InvokeMethod, null, docs, new object[] { objFileName, true, true });
-                Type docType = doc.GetType();
-                // 另存为html文件
-
-                object initfilename = (object)(text2s + ".htm");
-                docType.InvokeMember("SaveAs", System.Reflection.BindingFlags.InvokeMethod, null, doc, new object[] { initfilename, Microsoft.Office.Interop.Word.WdSaveFormat.wdFormatHTML });
-                wordType.InvokeMember("Quit", System.Reflection.BindingFlags.InvokeMethod, null, wordApp, null);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(docs);
-                System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
+                    object initfilename = (object)(text2s + ".htm");
+                    docType.InvokeMember("SaveAs", System.Reflection.BindingFlags.InvokeMethod, null, doc, new object[] { initfilename, Microsoft.Office.Interop.Word.WdSaveFormat.wdFormatHTML });
+                    docType.InvokeMember("Close", System.Reflection.BindingFlags.InvokeMethod, null, doc, null);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
+                }
+                finally
+                {
+                    wordType.InvokeMember("Quit", System.Reflection.BindingFlags.InvokeMethod, null, wordApp, null);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(docs);
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
+                }
                 string str = FileSystemObject.ReadFile(text2s + ".htm");
                 FileSystemObject.Delete(text2s, FsoMethod.File);
 
                 string hstr = "";
-                hstr = text2s.Replace("\\\\", "\\");
+                hstr = (thName2 + ".htm").Replace("\\\\", "\\");
                 hstr = hstr.Replace("\\", "\\\\");
                 GetScriptByModuleName(hstr);
                 ReturnManage("文件上传成功");
@@ -149,7 +167,7 @@ namespace EvreTix.WebSite.Commons
 
         private void GetScriptByModuleName(string thumbnailPath)
         {
-            string strField = Request.QueryString["FieldName"].ToString();
+            string strField = HttpUtility.JavaScriptStringEncode(Request.QueryString["FieldName"].ToString());
             StringBuilder strb = new StringBuilder();
             strb.Append("<script language=\"javascript\" type=\"text/javascript\">");
             strb.Append("parent.insertAtCaret('" + strField + "||||||" + thumbnailPath + "');");

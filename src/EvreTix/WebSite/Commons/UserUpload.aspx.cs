@@ -141,7 +141,7 @@ namespace EvreTix.WebSite.Commons
             String strField = string.Empty;
             if (Request.QueryString["FieldName"] != null)
             {
-                strField = Request.QueryString["FieldName"].ToString();
+                strField = HttpUtility.JavaScriptStringEncode(Request.QueryString["FieldName"].ToString());
                 StringBuilder strb = new StringBuilder();
                 strb.Append("<script language=\"javascript\" type=\"text/javascript\">");
                 strb.Append("  DealwithUploadPic(\"" + thumbnailPath + "\",\"" + strField + "\");");
