@@ -23,6 +23,10 @@ public class Common_GetGroupMoney : System.Web.UI.Page,System.Web.SessionState.I
             int Num = DataConverter.CLng(Request.QueryString["groupnum"]);
 
             DataTable dt = gll.GetGroupBuyByShopID(ProID);
+            if (dt.Rows.Count == 0)
+            {
+                return;
+            }
             int ids = 0;
             for (int i = 0; i < dt.Rows.Count; i++)
             {
