@@ -498,12 +498,14 @@ public partial class Common_fcheck : System.Web.UI.Page
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
                                 int friendId = DataConverter.CLng(dt.Rows[i]["UserId"]);
+                                muin = buser.GetUserBaseByuserid(friendId);
+                                mvu = vu.GetSelectByUserId(friendId);
                                 Sb.Append("<FriendList>");
                                 Sb.Append("<FriendID>" + friendId + "</FriendID>");
                                 Sb.Append("<FriendName>" + buser.GetUserByUserID(friendId).UserName + "</FriendName>");
-                                Sb.Append("<FriendStatus>" + vu.GetSelectByUserId(friendId).Status + "</FriendStatus>");
-                                Sb.Append("<FriendSex>" + buser.GetUserBaseByuserid(friendId).UserSex + "</FriendSex>");
-                                Sb.Append("<FriendProvince>" + buser.GetUserBaseByuserid(friendId).Province + "</FriendProvince>");
+                                Sb.Append("<FriendStatus>" + mvu.Status + "</FriendStatus>");
+                                Sb.Append("<FriendSex>" + muin.UserSex + "</FriendSex>");
+                                Sb.Append("<FriendProvince>" + muin.Province + "</FriendProvince>");
                                 Sb.Append("</FriendList>");
                             }
                             Sb.Append("</XmlContent>");
@@ -534,12 +536,14 @@ public partial class Common_fcheck : System.Web.UI.Page
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
                                 int friendId = DataConverter.CLng(dt.Rows[i]["UserId"]);
+                                mm = buser.GetUserBaseByuserid(friendId);
+                                sg = vu.GetSelectByUserId(friendId);
                                 Sb.Append("<FriendList>");
                                 Sb.Append("<FriendID>" + friendId + "</FriendID>");
                                 Sb.Append("<FriendName>" + buser.GetUserByUserID(friendId).UserName + "</FriendName>");
-                                Sb.Append("<FriendStatus>" + vu.GetSelectByUserId(friendId).Status + "</FriendStatus>");
-                                Sb.Append("<FriendSex>" + buser.GetUserBaseByuserid(friendId).UserSex + "</FriendSex>");
-                                Sb.Append("<FriendProvince>" + buser.GetUserBaseByuserid(friendId).Province + "</FriendProvince>");
+                                Sb.Append("<FriendStatus>" + sg.Status + "</FriendStatus>");
+                                Sb.Append("<FriendSex>" + mm.UserSex + "</FriendSex>");
+                                Sb.Append("<FriendProvince>" + mm.Province + "</FriendProvince>");
                                 Sb.Append("</FriendList>");
                             }
                             Sb.Append("</XmlContent>");
@@ -564,12 +568,14 @@ public partial class Common_fcheck : System.Web.UI.Page
                             for (int i = 0; i < dt.Rows.Count; i++)
                             {
                                 int friendId = DataConverter.CLng(dt.Rows[i]["UserId"]);
+                                mm = buser.GetUserBaseByuserid(friendId);
+                                sg = bvu.GetSelectByUserId(friendId);
                                 Sb.Append("<FriendList>");
                                 Sb.Append("<FriendID>" + friendId + "</FriendID>");
                                 Sb.Append("<FriendName>" + buser.GetUserByUserID(friendId).UserName + "</FriendName>");
-                                Sb.Append("<FriendStatus>" + bvu.GetSelectByUserId(friendId).Status + "</FriendStatus>");
-                                Sb.Append("<FriendSex>" + buser.GetUserBaseByuserid(friendId).UserSex + "</FriendSex>");
-                                Sb.Append("<FriendProvince>" + buser.GetUserBaseByuserid(friendId).Province + "</FriendProvince>");
+                                Sb.Append("<FriendStatus>" + sg.Status + "</FriendStatus>");
+                                Sb.Append("<FriendSex>" + mm.UserSex + "</FriendSex>");
+                                Sb.Append("<FriendProvince>" + mm.Province + "</FriendProvince>");
                                 Sb.Append("</FriendList>");
                             }
                             Sb.Append("</XmlContent>");
