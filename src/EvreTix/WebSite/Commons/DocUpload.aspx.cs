@@ -49,61 +49,55 @@ namespace EvreTix.WebSite.Commons
                     ReturnManage("本站不允许上传文件！");
                     return;
                 }
-                string text1 = Path.GetExtension(this.FupFile.FileName).ToLower();
+                string fileExtension = Path.GetExtension(this.FupFile.FileName).ToLower();
                 m_FileExtArr = SiteConfig.SiteOption.UploadFileExts;
                 if (string.IsNullOrEmpty(m_FileExtArr))
                 {
                     ReturnManage("上传文件类型没有设定，不允许上传");
                     return;
                 }
-                if (string.IsNullOrEmpty(text1) || !CheckFilePostfix(text1.Replace(".", "")))
+                if (string.IsNullOrEmpty(fileExtension) || !CheckFilePostfix(fileExtension.Replace(".", "")))
                 {
                     ReturnManage("上传的文件类型不允许！");
                     return;
                 }
-                string text2 = DataSecurity.MakeFileRndName();
-                string path = Request.PhysicalApplicationPath + ((String.Concat(new string[] { VirtualPathUtility.AppendTrailingSlash(SiteConfig.SiteOption.UploadDir) }) + FileSavePath()).Replace("/", @"\"));
-                string text2s = FileSystemObject.CreateFileFolder(path, HttpContext.Current) + text2 + text1;
+                string fileName = DataSecurity.MakeFileRndName();
+                string path = Request.PhysicalApplicationPath + (VirtualPathUtility.AppendTrailingSlash(SiteConfig.SiteOption.UploadDir) + FileSavePath()).Replace("/", @"\");
+                string filePathName = FileSystemObject.CreateFileFolder(path, HttpContext.Current) + fileName + fileExtension;
                 //-------------图片水印处理
-                string mbsj = "jpg,gif,png,jpeg,bmp";
-                string[] ary = mbsj.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                bool blag = false;
+                string picExts = "jpg,gif,png,jpeg,bmp";
+                string[] ary = picExts.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                bool isPicture = false;
                 for (int i = 0; i < ary.Length; i++)
                 {
-                    if (text1.ToLower().IndexOf(ary[i]) > -1) { blag = true; }
+                    if (fileExtension.ToLower().IndexOf(ary[i]) > -1) { isPicture = true; }
                 }
                 if (WaterModuleConfig.WaterConfig.IsUsed)
                 {
-                    if (blag)
+                    if (isPicture)
                     {
                         string test = path.Replace(this.HiddenField1.Value, "test");
-                        string filetest = FileSystemObject.CreateFileFolder(test, HttpContext.Current) + text2 + text1;
+                        string filetest = FileSystemObject.CreateFileFolder(test, HttpContext.Current) + fileName + fileExtension;
                         FupFile.SaveAs(filetest);
                         WaterImages wpic = new WaterImages();
                         if (WaterModuleConfig.WaterConfig.WaterClass == "1")
                         {
                             string filelogo = Request.PhysicalApplicationPath + WaterModuleConfig.WaterConfig.imgLogo;
-                            int weishu = DataConverter.CLng(WaterModuleConfig.WaterConfig.lopostion);//水印位置
-                            wpic.DrawImage(filetest, filelogo, text2s);
+                            wpic.DrawImage(filetest, filelogo, filePathName);
                         }
                         else
                         {
-                            string Watertext = WaterModuleConfig.WaterConfig.WaterWord;//水印文字
-                            string WordTextType = WaterModuleConfig.WaterConfig.WaterWordType;//水印文字类型
-                            wpic.DrawFont(filetest, text2s);
+                            wpic.DrawFont(filetest, filePathName);
                         }
-                        long fileSize = FupFile.FileContent.Length;
-                        string thName = "";
-                        thName = m_ShowPath + text2 + text1;
+                        string thName = m_ShowPath + fileName + fileExtension;
                         GetScriptByModuleName(thName);
                         ReturnManage("文件上传成功");
                         return;
                     }
                 }
                 //-------------
-                FupFile.SaveAs(text2s);
-                long fileSize2 = FupFile.FileContent.Length;
-                string thName2 = m_ShowPath + text2 + text1;
+                FupFile.SaveAs(filePathName);
+                string thName2 = m_ShowPath + fileName + fileExtension;
                 //Office转换成html
                 // 利用Reflection,使用COM组件中的现有函数.
                 Microsoft.Office.Interop.Word.ApplicationClass wordApp = new Microsoft.Office.Interop.Word.ApplicationClass();
@@ -114,13 +108,11 @@ namespace EvreTix.WebSite.Commons
                 Type docsType = docs.GetType();
                 try
                 {
-                    object objFileName = (object)text2s;
-                    Microsoft.Office.Interop.Word.Document doc = (Microsoft.Office.Interop.Word.Document)docsType.InvokeMember("Open", System.Reflection.BindingFlags.InvokeMethod, null, docs, new object[] { objFileName, true, true });
+                    Microsoft.Office.Interop.Word.Document doc = (Microsoft.Office.Interop.Word.Document)docsType.InvokeMember("Open", System.Reflection.BindingFlags.InvokeMethod, null, docs, new object[] { filePathName, true, true });
                     Type docType = doc.GetType();
                     // 另存为html文件
 
-                    object initfilename = (object)(text2s + ".htm");
-                    docType.InvokeMember("SaveAs", System.Reflection.BindingFlags.InvokeMethod, null, doc, new object[] { initfilename, Microsoft.Office.Interop.Word.WdSaveFormat.wdFormatHTML });
+                    docType.InvokeMember("SaveAs", System.Reflection.BindingFlags.InvokeMethod, null, doc, new object[] { filePathName + ".htm", Microsoft.Office.Interop.Word.WdSaveFormat.wdFormatHTML });
                     docType.InvokeMember("Close", System.Reflection.BindingFlags.InvokeMethod, null, doc, null);
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(doc);
                 }
@@ -130,11 +122,10 @@ namespace EvreTix.WebSite.Commons
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(docs);
                     System.Runtime.InteropServices.Marshal.ReleaseComObject(wordApp);
                 }
-                string str = FileSystemObject.ReadFile(text2s + ".htm");
-                FileSystemObject.Delete(text2s, FsoMethod.File);
+                string str = FileSystemObject.ReadFile(filePathName + ".htm");
+                FileSystemObject.Delete(filePathName, FsoMethod.File);
 
-                string hstr = "";
-                hstr = (thName2 + ".htm").Replace("\\\\", "\\");
+                string hstr = (thName2 + ".htm").Replace("\\\\", "\\");
                 hstr = hstr.Replace("\\", "\\\\");
                 GetScriptByModuleName(hstr);
                 ReturnManage("文件上传成功");

@@ -50,63 +50,56 @@ namespace EvreTix.WebSite.Commons
                     return;
                 }
 
-                string text1 = Path.GetExtension(this.FupFile.FileName).ToLower();
+                string fileExtension = Path.GetExtension(this.FupFile.FileName).ToLower();
                 m_FileExtArr = SiteConfig.SiteOption.UploadPicExts;
                 if (string.IsNullOrEmpty(m_FileExtArr))
                 {
                     ReturnManage("上传图片文件类型没有设定，不允许上传");
                     return;
                 }
-                if (string.IsNullOrEmpty(text1) || !CheckFilePostfix(text1.Replace(".", "")))
+                if (string.IsNullOrEmpty(fileExtension) || !CheckFilePostfix(fileExtension.Replace(".", "")))
                 {
                     ReturnManage("上传的文件类型不允许！");
                     return;
                 }
-                string text2 = DataSecurity.MakeFileRndName();
-                string path = Request.PhysicalApplicationPath + ((String.Concat(new string[] { VirtualPathUtility.AppendTrailingSlash(SiteConfig.SiteOption.UploadDir) }) + FileSavePath()).Replace("/", @"\"));
-                string text2s = FileSystemObject.CreateFileFolder(path, HttpContext.Current) + text2 + text1;
+                string fileName = DataSecurity.MakeFileRndName();
+                string path = Request.PhysicalApplicationPath + (VirtualPathUtility.AppendTrailingSlash(SiteConfig.SiteOption.UploadDir) + FileSavePath()).Replace("/", @"\");
+                string filePathName = FileSystemObject.CreateFileFolder(path, HttpContext.Current) + fileName + fileExtension;
                 //-------------图片水印处理
-                string mbsj = "jpg,gif,png,jpeg,bmp";
-                string[] ary = mbsj.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
-                bool blag = false;
+                string picExts = "jpg,gif,png,jpeg,bmp";
+                string[] ary = picExts.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                bool isPicture = false;
                 for (int i = 0; i < ary.Length; i++)
                 {
-                    if (text1.ToLower().IndexOf(ary[i]) > -1) { blag = true; }
+                    if (fileExtension.ToLower().IndexOf(ary[i]) > -1) { isPicture = true; }
                 }
                 if (WaterModuleConfig.WaterConfig.IsUsed)
                 {
-                    if (blag && text1.IndexOf("gif")==-1)
+                    if (isPicture && fileExtension.IndexOf("gif")==-1)
                     {
                         string test = path.Replace("UserUpload", "test");
-                        string filetest = FileSystemObject.CreateFileFolder(test, HttpContext.Current) + text2 + text1;
+                        string filetest = FileSystemObject.CreateFileFolder(test, HttpContext.Current) + fileName + fileExtension;
                         FupFile.SaveAs(filetest);
                         WaterImages wpic = new WaterImages();
                         if (WaterModuleConfig.WaterConfig.WaterClass == "1")
                         {
                             string filelogo = Request.PhysicalApplicationPath + WaterModuleConfig.WaterConfig.imgLogo;
-                            int weishu = DataConverter.CLng(WaterModuleConfig.WaterConfig.lopostion);//水印位置
-                            wpic.DrawImage(filetest, filelogo, text2s);
+                            wpic.DrawImage(filetest, filelogo, filePathName);
                         }
                         else
                         {
-                            string Watertext = WaterModuleConfig.WaterConfig.WaterWord;//水印文字
-                            string WordTextType = WaterModuleConfig.WaterConfig.WaterWordType;//水印文字类型
-                            wpic.DrawFont(filetest, text2s);
+                            wpic.DrawFont(filetest, filePathName);
 
                         }
-                        long fileSize = FupFile.FileContent.Length;
-                        string thName = "";
-                        thName = "UploadFiles" + m_ShowPath + text2 + text1;
+                        string thName = "UploadFiles" + m_ShowPath + fileName + fileExtension;
                         GetScriptByModuleName(thName);
                         ReturnManage("文件上传成功");
                         return;
                     }
                 }
                 //-------------
-                FupFile.SaveAs(text2s);
-                long fileSize2 = FupFile.FileContent.Length;
-                string thName2 = "";
-                thName2 = "UploadFiles" + m_ShowPath + text2 + text1;
+                FupFile.SaveAs(filePathName);
+                string thName2 = "UploadFiles" + m_ShowPath + fileName + fileExtension;
                 GetScriptByModuleName(thName2);
                 ReturnManage("文件上传成功");
             }
@@ -141,7 +134,7 @@ namespace EvreTix.WebSite.Commons
             String strField = string.Empty;
             if (Request.QueryString["FieldName"] != null)
             {
-                strField = HttpUtility.JavaScriptStringEncode(Request.QueryString["FieldName"].ToString());
+                strField = HttpUtility.JavaScriptStringEncode(Request.QueryString["FieldName"]);
                 StringBuilder strb = new StringBuilder();
                 strb.Append("<script language=\"javascript\" type=\"text/javascript\">");
                 strb.Append("  DealwithUploadPic(\"" + thumbnailPath + "\",\"" + strField + "\");");
@@ -155,7 +148,6 @@ namespace EvreTix.WebSite.Commons
         protected void Page_Load(object sender, EventArgs e)
         {
             function.AccessRulo();
-            new B_Admin();
             ViewState["NodeId"] = Request.QueryString["NodeId"];
             ViewState["ModelId"] = Request.QueryString["ModelID"];
             ViewState["FieldName"] = Request.QueryString["FieldName"];
