@@ -37,7 +37,7 @@ namespace EvreTix.Tests
             string answer = site.Login(client, "ann", "pw10");
             string key = (string)site.Sql("SELECT LoginKey FROM ZL_VideoUser WHERE UserID=10");
             Assert.Matches("^[0-9A-F]{8}$", key);
-            Assert.Equal("success||ann||" + new Common_fcheck().MD5Encrypt("10|ann|pw10", key), answer);
+            Assert.Equal("success||ann||" + new Common_fcheck().DESEncrypt("10|ann|pw10", key), answer);
             Assert.Equal("success", site.Fcheck(client, "menu=islogin"));
             Assert.Equal(answer, site.Login(site.Client(), "ann", "pw10"));
             Assert.Equal(answer, site.Get(site.Client(), "Common/fcheck.aspx?apiKey=YOUR_API_KEY&menu=login&username=ann&password=pw10"));

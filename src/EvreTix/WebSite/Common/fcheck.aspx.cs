@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.Web;
 using System.Web.UI;
-using System.Text;
 using EvreTix.BLL;
 using EvreTix.Model;
 using EvreTix.Common;
@@ -26,7 +25,6 @@ public partial class Common_fcheck : System.Web.UI.Page
     #endregion
     protected void Page_Load(object sender, EventArgs e)
     {
-        bool flag = true;
         if (Request.QueryString["apiKey"] != null)
         {
             string key = Request.QueryString["apiKey"];
@@ -106,7 +104,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                                         bvu.GetInsert(modelV);
                                     }
                                     #endregion
-                                    Response.Write("success||" + ModelU.UserName.ToString() + "||" + MD5Encrypt(ModelU.UserID + "|" + username + "|" + password, modelV.LoginKey));
+                                    Response.Write("success||" + ModelU.UserName.ToString() + "||" + DESEncrypt(ModelU.UserID + "|" + username + "|" + password, modelV.LoginKey));
                                     Response.Flush();
                                     Response.End();
                                     break;
@@ -115,11 +113,11 @@ public partial class Common_fcheck : System.Web.UI.Page
                         }
                         break;
                     case "islogin"://验证在线
-                        if (islogin != flag)
+                        if (!islogin)
                         {
                             Response.Write("fail");
                         }
-                        else if (islogin == flag)
+                        else if (islogin)
                         {
                             Response.Write("success");
                         }
@@ -403,8 +401,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                         break;
                     case "getmsg":
                         #region
-                        M_UserInfo loginMUI = new M_UserInfo();
-                        loginMUI = getUserByMD5DecryptInfo(Request["usernames"], Request["ueis"]);
+                        M_UserInfo loginMUI = getUserByDESDecryptInfo(Request["usernames"], Request["ueis"]);
                         int roomId = DataConverter.CLng(Request["roomid"]);
                         string strid = Request["strid"];
 
@@ -454,7 +451,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                         string admitId = "0";
                         if(!admitName.IsNull) admitId = admitName.UserID.ToString();
 
-                        M_UserInfo UserModel = getUserByMD5DecryptInfo(Request["usernames"], Request["ueis"]);
+                        M_UserInfo UserModel = getUserByDESDecryptInfo(Request["usernames"], Request["ueis"]);
                         if (UserModel == null || UserModel.UserID <= 0)
                         {
                             Response.Write("Fail|用户信息错误！");
@@ -594,24 +591,24 @@ public partial class Common_fcheck : System.Web.UI.Page
                         {
                             mvuf.FriendId = DataConverter.CLng(dtID.Rows[i]["UserID"]);
                         }   
-                        string userResult = Request.QueryString["username"];
-                        int userList =  buser.GetUserByName(userResult).UserID;
-                        mvuf.UserId = userList;
+                        string friendName = Request.QueryString["username"];
+                        int friendUserId = buser.GetUserByName(friendName).UserID;
+                        mvuf.UserId = friendUserId;
                         mvuf.UserGroupId = 0;
                         mvuf.AddTime = DateTime.Now;
                         buf.GetInsert(mvuf);
                         #endregion
                         break;
                     case "Delonlineuser":
-                        string SetUser = Request.QueryString["username"];
-                        int Setuser = buser.GetUserByName(SetUser).UserID;
-                        int RiD = DataConverter.CLng(Request.QueryString["rid"]);
-                        DataTable dtdelaa = rll.Select_Where("UserID=" + Setuser + " and RID=" + RiD + "", "*", "");
+                        string delUserName = Request.QueryString["username"];
+                        int delUserId = buser.GetUserByName(delUserName).UserID;
+                        int delRid = DataConverter.CLng(Request.QueryString["rid"]);
+                        DataTable dtDel = rll.Select_Where("UserID=" + delUserId + " and RID=" + delRid + "", "*", "");
                         int delLoginId = buser.GetLogin().UserID;
-                        if (dtdelaa.Rows.Count > 0 && delLoginId > 0 && (delLoginId == Setuser || delLoginId == hll.GetSelect(RiD).ComapnyID))
+                        if (dtDel.Rows.Count > 0 && delLoginId > 0 && (delLoginId == delUserId || delLoginId == hll.GetSelect(delRid).ComapnyID))
                         {
-                            string aa = dtdelaa.Rows[0]["ID"].ToString();
-                            M_VRoom Model = rll.GetSelect(DataConverter.CLng(aa));
+                            string rowId = dtDel.Rows[0]["ID"].ToString();
+                            M_VRoom Model = rll.GetSelect(DataConverter.CLng(rowId));
                             Model.IsOut = 1;
                             Model.Spack = 0;
                             rll.GetUpdate(Model);
@@ -623,15 +620,15 @@ public partial class Common_fcheck : System.Web.UI.Page
                         }
                         break;
                     case "Senduser":
-                        string Spekuser1 = Request.QueryString["username"];
-                        int Spekuser = buser.GetUserByName(Spekuser1).UserID;
-                        int RiD1 = DataConverter.CLng(Request.QueryString["rid"]);
-                        DataTable dtdelaa1 = rll.Select_Where("UserID=" + Spekuser + " and RID=" + RiD1 + "", "*", "");
+                        string speakUserName = Request.QueryString["username"];
+                        int speakUserId = buser.GetUserByName(speakUserName).UserID;
+                        int speakRid = DataConverter.CLng(Request.QueryString["rid"]);
+                        DataTable dtSpeak = rll.Select_Where("UserID=" + speakUserId + " and RID=" + speakRid + "", "*", "");
                         int sendLoginId = buser.GetLogin().UserID;
-                        if (dtdelaa1.Rows.Count > 0 && sendLoginId > 0 && (sendLoginId == Spekuser || sendLoginId == hll.GetSelect(RiD1).ComapnyID))
+                        if (dtSpeak.Rows.Count > 0 && sendLoginId > 0 && (sendLoginId == speakUserId || sendLoginId == hll.GetSelect(speakRid).ComapnyID))
                         {
-                            string aa = dtdelaa1.Rows[0]["ID"].ToString();
-                            M_VRoom Model = rll.GetSelect(DataConverter.CLng(aa));
+                            string rowId = dtSpeak.Rows[0]["ID"].ToString();
+                            M_VRoom Model = rll.GetSelect(DataConverter.CLng(rowId));
                             Model.Spack = 1;
                             Model.ActionTiem = DateTime.Now;
                             rll.GetUpdate(Model);
@@ -650,13 +647,13 @@ public partial class Common_fcheck : System.Web.UI.Page
                         {
                             if (dtdela2.Rows.Count > 0)
                             {
-                                string aa = dtdela2.Rows[0]["ID"].ToString();
-                                M_VRoom Model = rll.GetSelect(DataConverter.CLng(aa));
+                                string rowId = dtdela2.Rows[0]["ID"].ToString();
+                                M_VRoom Model = rll.GetSelect(DataConverter.CLng(rowId));
                                 Model.Spack = 0;
                                 Model.ActionTiem = DateTime.Now;
                                 rll.GetUpdate(Model);
-                                int uerid = hll.GetSelect(rId).ComapnyID;
-                                string companyUserName = buser.GetUserByUserID(uerid).UserName;
+                                int companyId = hll.GetSelect(rId).ComapnyID;
+                                string companyUserName = buser.GetUserByUserID(companyId).UserName;
                                 Response.Write(companyUserName);
                             }
                             else
@@ -666,8 +663,8 @@ public partial class Common_fcheck : System.Web.UI.Page
                                 {
                                     if (dtAcceptuser.Rows.Count > 0)
                                     {
-                                        string aa = dtAcceptuser.Rows[0]["ID"].ToString();
-                                        M_VRoom Model = rll.GetSelect(DataConverter.CLng(aa));
+                                        string rowId = dtAcceptuser.Rows[0]["ID"].ToString();
+                                        M_VRoom Model = rll.GetSelect(DataConverter.CLng(rowId));
                                         Model.Spack = 0;
                                         Model.ActionTiem = DateTime.Now;
                                         rll.GetUpdate(Model);
@@ -754,7 +751,7 @@ public partial class Common_fcheck : System.Web.UI.Page
         }
     }
 
-    public string MD5Encrypt(string pToEncrypt, string sKey)
+    public string DESEncrypt(string pToEncrypt, string sKey)
     {
         string rStr = "";
         try
@@ -782,12 +779,12 @@ public partial class Common_fcheck : System.Web.UI.Page
     }
 
     /// <summary>
-    /// 由用户名获得加密的字符串，然后用MD5Decrypt后对比
+    /// 由用户名获得加密的字符串，然后用DESDecrypt后对比
     /// </summary>
     /// <param name="username">用户名</param>
-    /// <param name="md5Encrypt">MD5Encrypt加密后的字符串</param>
+    /// <param name="desEncrypt">DESEncrypt加密后的字符串</param>
     /// <returns></returns>
-    public string getUserInfoByUserNameOrMD5EncryptInfo(string username, string md5Encrypt) {
+    public string getUserInfoByUserNameOrDESEncryptInfo(string username, string desEncrypt) {
         
         string rStr = "";
         if (username == null || username == "")
@@ -804,7 +801,7 @@ public partial class Common_fcheck : System.Web.UI.Page
         {
             return "";
         }
-        rStr = MD5Decrypt(md5Encrypt, vUserInfo.LoginKey);
+        rStr = DESDecrypt(desEncrypt, vUserInfo.LoginKey);
 
         return rStr;
 
@@ -814,13 +811,12 @@ public partial class Common_fcheck : System.Web.UI.Page
     /// 用加密字符串获得啊M_UserInfo
     /// </summary>
     /// <param name="username">用户名</param>
-    /// <param name="md5Encrypt">MD5Encrypt加密后的字符串</param>
+    /// <param name="desEncrypt">DESEncrypt加密后的字符串</param>
     /// <returns></returns>
-    public M_UserInfo getUserByMD5DecryptInfo(string username, string md5Encrypt)
+    public M_UserInfo getUserByDESDecryptInfo(string username, string desEncrypt)
     {
-        M_UserInfo UserModel = null;
-        UserModel = buser.GetUserIDByUserName(username);
-        string str = getUserInfoByUserNameOrMD5EncryptInfo(username, md5Encrypt);
+        M_UserInfo UserModel = buser.GetUserIDByUserName(username);
+        string str = getUserInfoByUserNameOrDESEncryptInfo(username, desEncrypt);
         if (str == null || str == "") {
             return new M_UserInfo();
         }
@@ -868,7 +864,7 @@ public partial class Common_fcheck : System.Web.UI.Page
         return UserModel;
     }
 
-    public string MD5Decrypt(string pToDecrypt, string sKey)
+    public string DESDecrypt(string pToDecrypt, string sKey)
     {
         string rStrD = "";
         try
