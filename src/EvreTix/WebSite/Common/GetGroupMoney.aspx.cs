@@ -27,17 +27,17 @@ public class Common_GetGroupMoney : System.Web.UI.Page,System.Web.SessionState.I
             {
                 return;
             }
-            int ids = 0;
+            int index = 0;
             for (int i = 0; i < dt.Rows.Count; i++)
             {
                 int number = DataConverter.CLng(dt.Rows[i]["number"]);
                 if (number >= Num)
                 {
-                    ids = i;
+                    index = i;
                     break;
                 }
             }
-            string Money = DataConverter.CDouble(dt.Rows[ids]["price"]).ToString("F2") ;
+            string Money = DataConverter.CDouble(dt.Rows[index]["price"]).ToString("F2") ;
 
             Response.Write(Money);
         }

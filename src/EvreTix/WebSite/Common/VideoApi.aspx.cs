@@ -34,7 +34,7 @@ public class Common_VideoApi : System.Web.UI.Page,System.Web.SessionState.IRequi
                     serv = SiteConfig.SiteOption.Videourl;
                 }
                 string RoomConfigArr = LoginSign+"|" + serv + "/" + dri.id.ToString() + "|" + roomname.ToString() + "|" + ull.GetLogin().UserName;
-                Response.Write(RoomConfigArr.ToString());
+                Response.Write(RoomConfigArr);
             }
             else {
                 Response.Write("false||");

@@ -42,8 +42,7 @@ public class Common_VoteResult : System.Web.UI.Page,System.Web.SessionState.IReq
                 strHTML.AppendLine("<tr class=\"tdbg\">");
                 strHTML.AppendLine("<td colspan=\"3\" align=\"left\">" + modelSurvey.Description + "</td></tr>");
             }
-            IList<M_Question> queList = new List<M_Question>();
-            queList = B_Survey.GetQueList(Sid);
+            IList<M_Question> queList = B_Survey.GetQueList(Sid);
             for (int i = 1; i <= queList.Count; i++)
             {
                 int ansCount = B_Survey.GetAnsCount(queList[i - 1].QuestionID);//题目的总数，即参与回答问卷的数量
@@ -61,7 +60,7 @@ public class Common_VoteResult : System.Web.UI.Page,System.Web.SessionState.IReq
                     float rate = 0f;
                     if (ansCount > 0)
                     {
-                        rate = (((float)optionCount / (float)ansCount) * 100);
+                        rate = (((float)optionCount / ansCount) * 100);
                     }
                     strHTML.AppendLine("<td align=\"left\" width=\"50%\"><img src=\"/images/redline.jpg\" border=\"0\" width=\"" + rate.ToString("F0") + "%\" height=\"20px\" /></td>");
                     strHTML.AppendLine("<td align=\"center\">" + optionCount.ToString() + "(" + rate.ToString("F2") + "%)</td></tr>");
