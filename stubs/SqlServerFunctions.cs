@@ -1,5 +1,5 @@
-// Stand-in for SQL Server: the site's given SQL is T-SQL, its data lives in SQLite.
-// This file gives SQLite the T-SQL that the given SQL uses: getdate(), and datediff(datepart, start, end)
+// Stand-in for SQL Server: the site's SQL is T-SQL, its data lives in SQLite.
+// This file gives SQLite the T-SQL functions that the site's SQL uses: getdate(), and datediff(datepart, start, end)
 // for the datepart s (seconds). A bare datepart is turned into a value before SQLite reads the SQL.
 using System;
 using System.Globalization;
