@@ -604,8 +604,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                         int delUserId = buser.GetUserByName(delUserName).UserID;
                         int delRid = DataConverter.CLng(Request.QueryString["rid"]);
                         DataTable dtDel = rll.Select_Where("UserID=" + delUserId + " and RID=" + delRid + "", "*", "");
-                        int delLoginId = buser.GetLogin().UserID;
-                        if (dtDel.Rows.Count > 0 && delLoginId > 0 && (delLoginId == delUserId || delLoginId == hll.GetSelect(delRid).ComapnyID))
+                        if (dtDel.Rows.Count > 0 && CanMoveUser(delUserId, delRid))
                         {
                             string rowId = dtDel.Rows[0]["ID"].ToString();
                             M_VRoom Model = rll.GetSelect(DataConverter.CLng(rowId));
@@ -624,8 +623,7 @@ public partial class Common_fcheck : System.Web.UI.Page
                         int speakUserId = buser.GetUserByName(speakUserName).UserID;
                         int speakRid = DataConverter.CLng(Request.QueryString["rid"]);
                         DataTable dtSpeak = rll.Select_Where("UserID=" + speakUserId + " and RID=" + speakRid + "", "*", "");
-                        int sendLoginId = buser.GetLogin().UserID;
-                        if (dtSpeak.Rows.Count > 0 && sendLoginId > 0 && (sendLoginId == speakUserId || sendLoginId == hll.GetSelect(speakRid).ComapnyID))
+                        if (dtSpeak.Rows.Count > 0 && CanMoveUser(speakUserId, speakRid))
                         {
                             string rowId = dtSpeak.Rows[0]["ID"].ToString();
                             M_VRoom Model = rll.GetSelect(DataConverter.CLng(rowId));
@@ -749,6 +747,15 @@ public partial class Common_fcheck : System.Web.UI.Page
             Response.Flush();
             Response.End();
         }
+    }
+
+    /// <summary>
+    /// 登录用户能否移动房间里的该用户：他本人，或房间所属视频馆的主人
+    /// </summary>
+    private bool CanMoveUser(int userId, int rid)
+    {
+        int loginId = buser.GetLogin().UserID;
+        return loginId > 0 && (loginId == userId || loginId == hll.GetSelect(rid).ComapnyID);
     }
 
     public string DESEncrypt(string pToEncrypt, string sKey)
